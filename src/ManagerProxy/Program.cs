@@ -18,7 +18,7 @@ namespace ManagerProxy
             {
                 // Profiles are looked up beside the running executable, not the working directory.
                 var profileDir = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), "profiles", parameters.r2profile ?? "Default");
-                File.WriteAllText(Path.Combine("/Users/jdoe/Documents", "proxyout.txt"), "Profile: " + parameters.r2profile + ", " + JsonSerializer.Serialize(parameters));
+                File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "proxyout.txt"), "Profile: " + parameters.r2profile + ", " + JsonSerializer.Serialize(parameters));
                 string script_name;
 
                 // This script wins over both others, even when the server flag is set; the server
