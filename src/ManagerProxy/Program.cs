@@ -50,7 +50,7 @@ namespace ManagerProxy
 
                 var script_full = Path.Combine(profileDir, script_name);
                 // sh gets the script path first, then the original arguments.
-                var result = Process.Start("sh", new[] { script_full }.Union(args));
+                var result = Process.Start("sh", new[] { script_full }.Concat(args));
             });
         }
     }
