@@ -39,7 +39,7 @@ namespace ManagerProxy
                     else
                     {
                         // run normally in case there's a bepinex issue
-                        var noArgsResult = Process.Start(args[0], args[1..]);
+                        Process.Start(args[0], args[1..]);
                         // Returning here skips the script launch below.
                         return;
                     }
@@ -49,7 +49,7 @@ namespace ManagerProxy
 
                 var script_full = Path.Combine(profileDir, script_name);
                 // sh gets the script path first, then the original arguments.
-                var result = Process.Start("sh", new[] { script_full }.Concat(args));
+                Process.Start("sh", new[] { script_full }.Concat(args));
             });
         }
     }
