@@ -45,8 +45,6 @@ namespace ManagerProxy
                     }
                 }
 
-
-
                 var script_full = Path.Combine(profileDir, script_name);
                 // sh gets the script path first, then the original arguments.
                 Process.Start("sh", new[] { script_full }.Concat(args));
